@@ -1,5 +1,14 @@
 using System.Reflection;
 
+[assembly: AssemblyVersion(AssemblyVersion.kAssemblyVersion)]
+[assembly: AssemblyFileVersion(AssemblyVersion.kFileVersion)]
+[assembly: AssemblyInformationalVersion(AssemblyVersion.kProductVersion)]
+[assembly: AssemblyProduct(AssemblyVersion.kProductName)]
+[assembly: AssemblyCompany(AssemblyVersion.kCompanyName)]
+[assembly: AssemblyCopyright(AssemblyVersion.kCopyright)]
+[assembly: AssemblyDescription(AssemblyVersion.kDescription)]
+[assembly: AssemblyTitle(AssemblyVersion.kDescription)]
+
 /// <summary>
 /// Version and build strings kept as constants for use in assembly attributes.
 /// </summary>

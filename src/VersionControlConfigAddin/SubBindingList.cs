@@ -9,8 +9,8 @@ using System.Reflection;
 namespace VersionControlConfigAddin
 {
     /// <summary>
-    /// Keeps a view-model list and its parallel model list in step, so the same index must refer to
-    /// the same subscriber in both; sorting reorders only the view-model side.
+    /// Keeps a view-model list and its model list in step: each item's own model is added and removed
+    /// with it, so sorting, which reorders only the view-model side, does not break removal.
     /// </summary>
     public class SubBindingList<T> : BindingList<ISubscriberVM>
     {
@@ -52,13 +52,13 @@ namespace VersionControlConfigAddin
         }
 
         /// <summary>
-        /// Removal happens by position in both lists, which only matches while the model order
-        /// still mirrors the view-model order.
+        /// The removed item's own model is removed, wherever it stands in the model list.
         /// </summary>
         protected override void RemoveItem(int index)
         {
+            ISubscriberM removedModel = this[index].GetSubscriberModelObj;
             base.RemoveItem(index);
-            m_ViewModelItems.ModelList.RemoveAt(index);
+            m_ViewModelItems.ModelList.Remove(removedModel);
         }
 
         private bool m_IsClearing = false;

@@ -94,6 +94,9 @@ namespace VersionControlConfigAddin
                 {
                     if (team.SubscribedViews != null && team.SubscribedViews.Count > 0)
                     {
+                        // The team's committed views are cleared first, so those it no longer has do
+                        // not stay on the service.
+                        if (!ClearTeamSubscriptions(team)) { return false; }
                         commsThread = new Thread(delegate()
                         {
                             SuccessfullyCommittedAllViews = CommitAllViewSubscriptionData(team);

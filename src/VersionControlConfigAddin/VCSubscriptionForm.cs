@@ -352,8 +352,9 @@ namespace VersionControlConfigAddin
             }
             finally
             {
-                this.tvs.UnlockControls();
-                this.ssv.UnlockControls();
+                // Close() above may already have run FormClosed, whose Dispose releases the panels.
+                this.tvs?.UnlockControls();
+                this.ssv?.UnlockControls();
                 this.OkButton.Enabled = true;
                 this.CancelActionButton.Enabled = true;
                 this.DeleteAllSubscriptions.Enabled = true;

@@ -60,6 +60,8 @@ namespace VersionControlConfigAddin
         
 
         ProjectTeamsListBox.DataSource = m_listTeamNames;
+        // Mono's ListBox does not repaint an item that the list reports changed, such as a team's '*'.
+        m_listTeamNames.ListChanged += (sender, e) => ProjectTeamsListBox.Invalidate();
         ProjectTeamsListBox.SelectedValueChanged += ProjectTeamsListBox_SelectedValueChanged;
 
         this.TeamsFilter.Text = "all";

@@ -38,12 +38,7 @@ namespace Aveva.Core.Database.View
 
     public class DbViewSet : IDefinitionItem
     {
-        public DbViewSet()
-        {
-            RelevantDbTypes = new List<DbType>();
-        }
-
-        public List<DbType> RelevantDbTypes { get; private set; }
+        public List<DbType> RelevantDbTypes { get; } = new List<DbType>();
     }
 
     public class DbView : IDefinitionItem

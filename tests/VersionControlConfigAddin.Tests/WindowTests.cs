@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -94,7 +95,7 @@ public class WindowTests : HostTest
     public void TheDatabaseTypeFilterRescansOnlyForANewTypeAndRefusesAnUnknownOne()
     {
         DbViewsModel views = new DbViewsModel();
-        System.Collections.Generic.List<string> matches;
+        List<string> matches;
         bool rebuilt;
         Assert.True(views.GetFilteredDbViewsListForType("CATALOGUE", false, out matches, out rebuilt));
         Assert.Equal(new[] { "=8193/104", "=8193/106" }, matches);

@@ -164,7 +164,8 @@ namespace VersionControlConfigAddin
                         }
                     }
                 }
-                if (m_DisplayedUnsubscribedViews != null)
+                // While locked the buttons stay disabled; UnlockControls resets them.
+                if (m_DisplayedUnsubscribedViews != null && !ControlLocked)
                 {
                     ResetAllowedUseOfAssignButtons();
                 }
@@ -242,7 +243,7 @@ namespace VersionControlConfigAddin
             if (m_DisplayedUnsubscribedViews.Contains(_newViewNameToAdd))
             {
                 m_DisplayedUnsubscribedViews.Remove(_newViewNameToAdd);
-                // This requires a non-null m_SubscriptionOwner.
+                // The subscribe button is enabled only with an owner, so m_SubscriptionOwner is set.
                 m_SubscriptionOwner.Subscribed.Add(_newViewNameToAdd);
                 ResetAllowedUseOfAssignButtons();
                 return true;
@@ -278,10 +279,11 @@ namespace VersionControlConfigAddin
         private void ResetAllowedUseOfAssignButtons()
         {
            
-            // Each button is enabled whenever its source list is non-empty, whatever is selected.
+            // Each button is enabled whenever its source list is non-empty, whatever is selected;
+            // subscribing also needs an owner to subscribe to.
             if (m_DisplayedUnsubscribedViews != null)
             {
-                SubscribeViewToTeamButton.Enabled = (m_DisplayedUnsubscribedViews.Count > 0);                               
+                SubscribeViewToTeamButton.Enabled = (m_SubscriptionOwner != null && m_DisplayedUnsubscribedViews.Count > 0);                               
             }
             if (m_SubscriptionOwner!=null && 
                 m_SubscriptionOwner.Subscribed!=null)
@@ -328,7 +330,10 @@ namespace VersionControlConfigAddin
                     // object.
                     SubscribedViewsListBox.DataSource = m_SubscriptionOwner.Subscribed;
                     SubscribedViewsListBox.Enabled = true;
-                    ResetAllowedUseOfAssignButtons();
+                    if (!ControlLocked)
+                    {
+                        ResetAllowedUseOfAssignButtons();
+                    }
                 }
                 else
                 { 
@@ -341,8 +346,8 @@ namespace VersionControlConfigAddin
                     SubscribeViewToTeamButton.Enabled = false;
                     m_SubscriptionOwner = subOwner;
                     // GenerateUnsubscribedViewsForAppliedFilter calls
-                    // ResetAllowedUseOfAssignButtons, which re-enables the subscribe button when
-                    // the available list is non-empty.
+                    // ResetAllowedUseOfAssignButtons, which keeps the subscribe button disabled
+                    // while there is no owner.
                     GenerateUnsubscribedViewsForAppliedFilter(true);                   
                     return;
                 }
@@ -356,8 +361,7 @@ namespace VersionControlConfigAddin
         }
 
         /// <summary>
-        /// Clears and releases the panel's own lists. Event handlers and the designer components
-        /// are left as they are.
+        /// Clears and releases the panel's own lists, then the control itself.
         /// </summary>
         public void Dispose() {
          m_SubscriptionOwner = null;
@@ -377,7 +381,7 @@ namespace VersionControlConfigAddin
                 m_DisplayedUnsubscribedViews.Clear();
                 m_DisplayedUnsubscribedViews = null;
             }
-            
+            base.Dispose();
         }               
        
     }

@@ -188,7 +188,7 @@ namespace VersionControlConfigAddin
            }
            public override int GetHashCode()
            {
-               return base.GetHashCode();
+               return DbViewREF == null ? 0 : DbViewREF.GetHashCode();
            }
       
 
@@ -256,7 +256,7 @@ namespace VersionControlConfigAddin
            }
            public override int GetHashCode()
            {
-               return base.GetHashCode();
+               return DbViewREF == null ? 0 : DbViewREF.GetHashCode();
            }
            public override string ToString()
            {

@@ -237,8 +237,8 @@ namespace VersionControlConfigAddin
     #endregion
     #region Destructor
     /// <summary>
-    /// A public Dispose that hides Component.Dispose. It only drops references and clears the team
-    /// list. The form calls this one.
+    /// A public Dispose that hides Component.Dispose. It drops references and clears the team
+    /// list, then releases the control itself. The form calls this one.
     /// </summary>
     public void Dispose()
     {
@@ -253,6 +253,7 @@ namespace VersionControlConfigAddin
       alphaOrderedUnfilteredTeamArray = null;
       selectedView = null;
       selectedTeam = null;
+      base.Dispose();
     }
     #endregion
 

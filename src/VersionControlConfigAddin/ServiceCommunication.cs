@@ -113,7 +113,19 @@ namespace VersionControlConfigAddin
                             commsThread.Join();
                             return SuccessfullyCommittedAllViews;
                         }
-                        catch { }
+                        catch (Exception ex)
+                        {
+                            errorMessage = ex.Message;
+                            // Hands the waiting commit thread nothing to commit, so it stops, then
+                            // waits for it.
+                            lock (lockReadWrite)
+                            {
+                                SharedSubscriptions = null;
+                                canCommitSharedDataFlag = true;
+                                Monitor.Pulse(lockReadWrite);
+                            }
+                            commsThread.Join();
+                        }
                         return false;
                     }
                     else if (team.SubscribedViews != null && team.SubscribedViews.Count == 0)
@@ -451,9 +463,10 @@ namespace VersionControlConfigAddin
                 if (viewsSubList2Clear.Count > 0)
                     return ServiceSideCommunication.GetInstance().CreateSubscriptions(viewsSubList2Clear);
             }
-            catch { }
-            // Returns true even when the service call throws; only a false result from
-            // CreateSubscriptions shows failure.
+            catch
+            {
+                return false;
+            }
             return true;
         }
         #endregion

@@ -42,13 +42,12 @@ namespace VersionControlConfigAddin
 
         #region - Overriden events -
         /// <summary>
-        /// The model is appended at the end rather than at index, so an insert anywhere but the end
-        /// leaves the two lists out of step.
+        /// The model is inserted at the same index as the item.
         /// </summary>
         protected override void InsertItem(int index, ISubscriberVM item)
         {
             base.InsertItem(index, item);
-            m_ViewModelItems.ModelList.Add(item.GetSubscriberModelObj);
+            m_ViewModelItems.ModelList.Insert(index, item.GetSubscriberModelObj);
         }
 
         /// <summary>
@@ -163,10 +162,11 @@ namespace VersionControlConfigAddin
                 for (int ctr = 0; ctr < Count; ++ctr)
                 {
                     // Find returns the first item holding this value, so with duplicate values
-                    // later copies may not end up in sorted order.
+                    // later copies may not end up in sorted order. A null value is not found; its
+                    // item is left for the swaps of the other values to move into place.
                     int iPosn = Find(prop.Name, m_SortedList[ctr]);
                     // if the order is different, retrieve the current item's position
-                    if (iPosn != ctr)
+                    if ((iPosn >= 0) && (iPosn != ctr))
                     {
                         // Swaps go through the indexer, which raises ItemChanged events; the model
                         // list is not reordered.
@@ -233,8 +233,8 @@ namespace VersionControlConfigAddin
                     // sharing a value can be restored in a different order.
                     int iPosn = Find(sortPropertyDesc.Name, m_UnsortedItems[ctr].GetType().GetProperty(sortPropertyDesc.Name).GetValue(m_UnsortedItems[ctr], null));
 
-                    // if Line position is greater than zero and its not the current position
-                    if ((iPosn > 0) && (iPosn != ctr))
+                    // if the item was found and its not the current position
+                    if ((iPosn >= 0) && (iPosn != ctr))
                     {
                         var swap = this[ctr];
 
@@ -274,8 +274,7 @@ namespace VersionControlConfigAddin
         } 
 
         /// <summary>
-        /// Compares with Equals on each item's value, so a null key never matches and an item whose
-        /// property is null throws.
+        /// Compares each item's value with the key, so a null key never matches.
         /// </summary>
         protected override int FindCore(PropertyDescriptor prop, object key)
         {
@@ -285,7 +284,7 @@ namespace VersionControlConfigAddin
                 for (int i = 0; i < Count; ++i)
                 {
                     T element = (T)(object)Items[i];
-                    if (propertyInfo.GetValue(element, null).Equals(key))
+                    if (object.Equals(propertyInfo.GetValue(element, null), key))
                     {
                         return i;
                     }

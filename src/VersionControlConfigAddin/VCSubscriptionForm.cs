@@ -168,8 +168,8 @@ namespace VersionControlConfigAddin
         }
 
         /// <summary>
-        /// Returns false if the presenter reports failure or throws. The exception's message is
-        /// shown here, but errorList is never displayed.
+        /// Returns false if the presenter reports failure or throws. The teams that failed, or the
+        /// exception's message, are shown here.
         /// </summary>
         private Boolean CreateSubscriptions()
         {
@@ -181,6 +181,7 @@ namespace VersionControlConfigAddin
                 {
                     return true;
                 }
+                DisplayErrorMessage("Failed to commit the subscriptions of:\n" + string.Join("\n", errorList.ConvertAll(failure => failure.Item2 == null ? failure.Item1 : failure.Item1 + ": " + failure.Item2)));
             }
             catch (Exception createSubExp)
             {
@@ -223,7 +224,7 @@ namespace VersionControlConfigAddin
 
         /// <summary>
         /// On success the closing handler is detached before Close, so the already-saved changes do
-        /// not trigger the save prompt.
+        /// not trigger the save prompt. On failure the form is unlocked as after Apply.
         /// </summary>
         private void OkButton_Click(object sender, EventArgs e)
         {
@@ -240,6 +241,14 @@ namespace VersionControlConfigAddin
                 {
                     this.FormClosing -= new System.Windows.Forms.FormClosingEventHandler(this.VCSubscriptionForm_FormClosing);
                     Close();
+                }
+                else
+                {
+                    this.tvs.UnlockControls();
+                    this.ssv.UnlockControls();
+                    this.OkButton.Enabled = true;
+                    this.CancelActionButton.Enabled = true;
+                    this.DeleteAllSubscriptions.Enabled = true;
                 }
             }
             catch

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
+using Aveva.Core.Database.View;
 using VersionControlConfigAddin;
 using Xunit;
 
@@ -35,5 +37,22 @@ public class ServiceTests : HostTest
             window.Select(Window.Teams, "PIPING");
             Assert.Equal(new[] { "PIPE-LIST" }, window.Items(Window.Subscribed));
         });
+    }
+
+    [Fact]
+    public async Task AViewThatCannotBeReadFailsItsTeamAndTheNextCommitStillRuns()
+    {
+        ProjectTeamModel broken = new ProjectTeamModel("=9/1", "BROKEN"), piping = new ProjectTeamModel("=9/2", "PIPING");
+        broken.SubscribedViews.Add(new DbViewModel(null));
+        piping.SubscribedViews.Add(new DbViewModel(DefinitionSet.GetProjectSet().DbViews[0]));
+        string error;
+
+        Assert.False(ServiceCommunication.GetInstance().CreateTeamViewSubscription(broken, out error));
+
+        // The failed commit's thread must not be left waiting to take the next commit's views.
+        Task<bool> next = Task.Run(() => ServiceCommunication.GetInstance().CreateTeamViewSubscription(piping, out error));
+        Assert.Same(next, await Task.WhenAny(next, Task.Delay(10000)));
+        Assert.True(await next);
+        Assert.Equal(new[] { "=8193/101" }, StoredViews("PIPING"));
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Aveva.ApplicationFramework.Presentation;
 using Aveva.Core.Database;
 using AVEVA.SharedServices.Client;
 using VersionControlConfigAddin;
@@ -14,8 +15,10 @@ public class WindowTests : HostTest
     public void TheWindowOpensOnTheTeamsAndViewsWithTheStoredSubscriptionsOfViewsThatExist()
     {
         Store = new[] { "ELECTRICAL\t=9999/1\tSHEE=1", "ELECTRICAL\t=8193/105\tSHEE=1", "PIPING\t=8193/101\tPIPE=1" };
+        Control[] panels = null;
         Assert.True(RunWindow(window =>
         {
+            panels = new Control[] { window.Get<ProjectTeamsPanel>("ProjectTeamsPanel"), window.Get<AssignViewSubscriptionPanel>("AssignViewSubscriptionPanel") };
             Assert.Equal("Team-View Subscriptions", window.Form.Text);
             Assert.Equal(new[] { "ELECTRICAL", "INSTRUMENTS", "PIPING", "STRUCTURAL" }, window.Items(Window.Teams));
             Assert.Equal(new[] { "ELECTRICAL" }, window.Selected(Window.Teams));
@@ -24,6 +27,7 @@ public class WindowTests : HostTest
             Assert.False(window.Enabled("ApplyButton"));
         }));
         Assert.Empty(Shown);
+        Assert.All(panels, panel => Assert.True(panel.IsDisposed));
     }
 
     [Theory]
@@ -66,6 +70,7 @@ public class WindowTests : HostTest
             Assert.Empty(window.Items(Window.Teams));
             Assert.False(window.Enabled(Window.Teams));
             Assert.False(window.Enabled(Window.Subscribed));
+            Assert.False(window.Enabled("SubscribeViewToTeamButton"));
             window.FilterTeams("");
             Assert.Equal(everyTeam, window.Items(Window.Teams));
             Assert.Equal("all", window.Get<TextBox>("TeamsFilter").Text);
@@ -173,8 +178,10 @@ public class WindowTests : HostTest
         }, Store);
     }
 
-    [Fact]
-    public void AViewWithNoUsableColumnFailsItsTeamWhileTheOthersCommitAndDeleteAllIsThenRefused()
+    [Theory]
+    [InlineData("ApplyButton")]
+    [InlineData("OkButton")]
+    public void AViewWithNoUsableColumnFailsItsTeamWhileTheOthersCommitAndDeleteAllIsThenRefused(string button)
     {
         OpenProject("PROJECT P; WORLD DESIGN /D; ELEMENT ENGCWL /CWL CORCON=/D; ELEMENT TEAM A; ELEMENT TEAM B; "
             + "VIEW =1/1 GOOD DESIGN EQUI; COLUMN VIEW NAME=7; VIEW =1/2 NOTES DESIGN EQUI; COLUMN EXPR DESC NAME OF OWNER");
@@ -183,9 +190,12 @@ public class WindowTests : HostTest
             window.Subscribe("NOTES");
             window.Select(Window.Teams, "B");
             window.Subscribe("GOOD");
-            window.Click("ApplyButton");
+            window.Click(button);
+            Assert.Equal(new[] { "Failed to commit the subscriptions of:\nA" }, Shown);
+            Assert.False(window.Closed);
             Assert.Equal(new[] { "A*", "B" }, window.Items(Window.Teams));
             Assert.Equal("Team-View Subscriptions*", window.Form.Text);
+            Assert.True(window.Enabled(Window.Available) && window.Enabled("TeamsFilter") && window.Enabled("OkButton") && window.Enabled("CancelButton"));
             window.Click("DeleteAllButton");
             Assert.StartsWith("Failed to delete all subscriptions!", Shown.Last());
             Assert.True(window.Closed);
@@ -221,9 +231,14 @@ public class WindowTests : HostTest
     public void DeleteAllClearsEveryTeamsSubscriptionsAndReportsIt()
     {
         Store = new[] { "ELECTRICAL\t=8193/105\tSHEE=1", "PIPING\t=8193/101\tPIPE=1" };
+        List<bool> subscribable = new List<bool>();
         RunWindow(window =>
         {
+            // While Delete All runs the panels stay locked, even as the first team is reselected.
+            MessageBoxEx.Answer = (text, caption) => { Shown.Add(text); subscribable.Add(window.Enabled("SubscribeViewToTeamButton")); return Reply; };
             window.Click("DeleteAllButton");
+            Assert.Equal(new[] { true, false }, subscribable);
+            Assert.True(window.Enabled("SubscribeViewToTeamButton"));
             Assert.Empty(window.Items(Window.Subscribed));
             Assert.Equal(6, window.Items(Window.Available).Length);
             window.Select(Window.Teams, "PIPING");

@@ -27,7 +27,7 @@ namespace VersionControlConfigAddin
     private BindingList<ProjectTeamViewModel> m_listTeamNames = null;
     private ProjectTeamsViewModel m_prjTeamsViewModel = null;
     /// <summary>
-    /// Teams are sorted by TeamnamN once. Filters always start from the full sorted array, so
+    /// Teams are sorted by TeamName once. Filters always start from the full sorted array, so
     /// clearing a filter restores every team.
     /// </summary>
     private IOrderedEnumerable<ProjectTeamViewModel> alphaOrderedTeams = null;
@@ -42,7 +42,7 @@ namespace VersionControlConfigAddin
     {
         m_prjTeamsViewModel = prjTeamsViewModel;
 
-        alphaOrderedTeams = prjTeamsViewModel.CreateAllProjectTeamVMs().OrderBy(a => a.TeamnamN);
+        alphaOrderedTeams = prjTeamsViewModel.CreateAllProjectTeamVMs().OrderBy(a => a.TeamName);
         List<ProjectTeamViewModel> sortedPrjTeams = alphaOrderedTeams.ToList();
 
         alphaOrderedUnfilteredTeamArray = new ProjectTeamViewModel[sortedPrjTeams.Count];

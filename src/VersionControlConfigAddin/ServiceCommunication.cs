@@ -306,7 +306,7 @@ namespace VersionControlConfigAddin
         private List<SubscriptionTopic> GenerateViewSubscriptionData(DbViewModel subView, ProjectTeamModel team)
         {
             // One Team per Client
-            string teamName = team.TeamnamN;
+            string teamName = team.TeamName;
 
             List<SubscriptionTopic> viewsSubList = new List<SubscriptionTopic>();
             List<TopicDetails> topicsList = new List<TopicDetails>();
@@ -406,7 +406,7 @@ namespace VersionControlConfigAddin
             {
                 if (teamToClearSubscriptions != null)
                 {
-                    string teamName = teamToClearSubscriptions.TeamnamN;
+                    string teamName = teamToClearSubscriptions.TeamName;
                     List<SubscriptionTopic> viewsSubList2Clear = new List<SubscriptionTopic>();
 
                     // Only if Team was committed
@@ -451,7 +451,7 @@ namespace VersionControlConfigAddin
 
                 foreach (ProjectTeamModel team in ProjectTeamsModel.GetInstance().AllModelProjectTeams)
                 {
-                    string teamName = team.TeamnamN;
+                    string teamName = team.TeamName;
 
                     foreach (DbViewModel view in team.SubscribedViews)
                     {

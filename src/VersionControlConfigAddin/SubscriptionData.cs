@@ -79,7 +79,7 @@ namespace VersionControlConfigAddin
                 {
                     // Each failure records the team name with the service message, e.g. two
                     // failures out of five teams give two entries and a false result.
-                    subscriptionFailedList.Add(new Tuple<string, string>(subTeam.TeamnamN, strOutPutMessage));
+                    subscriptionFailedList.Add(new Tuple<string, string>(subTeam.TeamName, strOutPutMessage));
                     result = false;
                 }
             }

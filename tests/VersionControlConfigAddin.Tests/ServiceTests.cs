@@ -24,7 +24,7 @@ public class ServiceTests : HostTest
     public void CommittingATeamClearsTheViewsItNoLongerHas()
     {
         Store = new[] { "PIPING\t=8193/101\tPIPE=1", "PIPING\t=8193/103\tSCTN=1" };
-        ProjectTeamViewModel piping = ProjectTeamsViewModel.GetInstance.CreateAllProjectTeamVMs().Single(team => team.TeamnamN == "PIPING");
+        ProjectTeamViewModel piping = ProjectTeamsViewModel.GetInstance.CreateAllProjectTeamVMs().Single(team => team.TeamName == "PIPING");
         piping.Subscribed.Remove(piping.Subscribed.Single(view => view.SubsciberName == "STEEL-MEMBERS"));
         List<Tuple<string, string>> failed;
 

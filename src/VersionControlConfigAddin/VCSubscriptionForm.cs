@@ -27,8 +27,8 @@ namespace VersionControlConfigAddin
         private DbViewsModel dbViewsFilter = null;
         private SubscriptionPresenter subscriptionPresenter;
         private bool errorOnInitialisation;
-        private ProjectTeamsPanel tvs = null;
-        private AssignViewSubscriptionPanel ssv = null;
+        private ProjectTeamsPanel projectTeamsPanel = null;
+        private AssignViewSubscriptionPanel assignViewSubscriptionPanel = null;
 
         public VCSubscriptionForm()
         {
@@ -136,7 +136,7 @@ namespace VersionControlConfigAddin
 
         /// <summary>
         /// Returns true when the panels could not be built: no team to select, no filter model, or
-        /// no views. In that case neither panel is added and ssv stays null.
+        /// no views. In that case neither panel is added and assignViewSubscriptionPanel stays null.
         /// </summary>
         public Boolean LoadControls(ProjectTeamsViewModel prjTeamsViewModel,
                                     DbViewsModel filterObj,
@@ -145,24 +145,24 @@ namespace VersionControlConfigAddin
 
             dbViewsFilter = filterObj;
 
-            tvs = new ProjectTeamsPanel(prjTeamsViewModel);
+            projectTeamsPanel = new ProjectTeamsPanel(prjTeamsViewModel);
 
-            if (( tvs.SelectedTeam == null) || (dbViewsFilter == null) || (dbViews == null))
+            if (( projectTeamsPanel.SelectedTeam == null) || (dbViewsFilter == null) || (dbViews == null))
             {
                 return true;
             }
 
-            ssv = new AssignViewSubscriptionPanel(tvs.SelectedTeam,
+            assignViewSubscriptionPanel = new AssignViewSubscriptionPanel(projectTeamsPanel.SelectedTeam,
                                            dbViewsFilter,
                                            dbViews);
 
             // Keeps the subscription panel in step with the team picked in the team list or by the
             // filter.
-            ProjectTeamsPanel.UpdateOnTeamChangeHandler subscriptionViewUpdateHandler = ssv.UpdateSubscriptionList;
-            tvs.SelectedTeamChanged += subscriptionViewUpdateHandler;
+            ProjectTeamsPanel.UpdateOnTeamChangeHandler subscriptionViewUpdateHandler = assignViewSubscriptionPanel.UpdateSubscriptionList;
+            projectTeamsPanel.SelectedTeamChanged += subscriptionViewUpdateHandler;
 
-            FormViewContainer.Controls.Add(tvs);
-            ViewSubscriptionsContainer.Controls.Add(ssv);
+            FormViewContainer.Controls.Add(projectTeamsPanel);
+            ViewSubscriptionsContainer.Controls.Add(assignViewSubscriptionPanel);
 
             return false;
         }
@@ -198,8 +198,8 @@ namespace VersionControlConfigAddin
         /// </summary>
         private void ApplyButton_Click(object sender, EventArgs e)
         {
-            this.tvs.LockControl();
-            this.ssv.LockControl();
+            this.projectTeamsPanel.LockControl();
+            this.assignViewSubscriptionPanel.LockControl();
             this.OkButton.Enabled = false;
             this.ApplyButton.Enabled = false;
             this.CancelActionButton.Enabled = false;
@@ -213,8 +213,8 @@ namespace VersionControlConfigAddin
             }
             finally
             {
-                this.tvs.UnlockControls();
-                this.ssv.UnlockControls();
+                this.projectTeamsPanel.UnlockControls();
+                this.assignViewSubscriptionPanel.UnlockControls();
                 this.OkButton.Enabled = true;
                 this.CancelActionButton.Enabled = true;
                 this.DeleteAllSubscriptions.Enabled = true;
@@ -228,8 +228,8 @@ namespace VersionControlConfigAddin
         /// </summary>
         private void OkButton_Click(object sender, EventArgs e)
         {
-            this.tvs.LockControl();
-            this.ssv.LockControl();
+            this.projectTeamsPanel.LockControl();
+            this.assignViewSubscriptionPanel.LockControl();
             this.OkButton.Enabled = false;
             this.ApplyButton.Enabled = false;
             this.CancelActionButton.Enabled = false;
@@ -244,8 +244,8 @@ namespace VersionControlConfigAddin
                 }
                 else
                 {
-                    this.tvs.UnlockControls();
-                    this.ssv.UnlockControls();
+                    this.projectTeamsPanel.UnlockControls();
+                    this.assignViewSubscriptionPanel.UnlockControls();
                     this.OkButton.Enabled = true;
                     this.CancelActionButton.Enabled = true;
                     this.DeleteAllSubscriptions.Enabled = true;
@@ -323,8 +323,8 @@ namespace VersionControlConfigAddin
                                                       MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
            if (result == DialogResult.Yes)
            {
-            this.tvs.LockControl();
-            this.ssv.LockControl();
+            this.projectTeamsPanel.LockControl();
+            this.assignViewSubscriptionPanel.LockControl();
             this.OkButton.Enabled = false;
             this.ApplyButton.Enabled = false;
             this.CancelActionButton.Enabled = false;
@@ -336,7 +336,7 @@ namespace VersionControlConfigAddin
                 {
                   // Reselecting the first team raises the team-changed event so the subscription
                   // panel reloads the now-empty list.
-                  tvs.SetSelectedTeamToIndex(0);
+                  projectTeamsPanel.SetSelectedTeamToIndex(0);
                   MessageBoxEx.Show(this, "All subscriptions for this project have been deleted.", 
                                     "Deleted All Subscriptions", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }
@@ -362,8 +362,8 @@ namespace VersionControlConfigAddin
             finally
             {
                 // Close() above may already have run FormClosed, whose Dispose releases the panels.
-                this.tvs?.UnlockControls();
-                this.ssv?.UnlockControls();
+                this.projectTeamsPanel?.UnlockControls();
+                this.assignViewSubscriptionPanel?.UnlockControls();
                 this.OkButton.Enabled = true;
                 this.CancelActionButton.Enabled = true;
                 this.DeleteAllSubscriptions.Enabled = true;
@@ -384,16 +384,16 @@ namespace VersionControlConfigAddin
                 subscriptionPresenter = null;
             }
 
-            if (tvs != null)
+            if (projectTeamsPanel != null)
             {
-                tvs.Dispose();
-                tvs = null;
+                projectTeamsPanel.Dispose();
+                projectTeamsPanel = null;
             }
 
-            if (ssv != null)
+            if (assignViewSubscriptionPanel != null)
             {
-                ssv.Dispose();
-                ssv = null;
+                assignViewSubscriptionPanel.Dispose();
+                assignViewSubscriptionPanel = null;
             }
         }
         /// <summary>

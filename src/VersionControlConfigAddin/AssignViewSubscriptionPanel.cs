@@ -236,15 +236,15 @@ namespace VersionControlConfigAddin
                 addViewToTeamSubscriptionList(viewToSubscribe);
             }
         }
-        public bool addViewToTeamSubscriptionList(DbViewViewModel _newViewNameToAdd)
+        public bool addViewToTeamSubscriptionList(DbViewViewModel _newViewToAdd)
         {
             // Returns false for a view not currently displayed, so nothing moves twice. Comparison
             // is by REF.
-            if (m_DisplayedUnsubscribedViews.Contains(_newViewNameToAdd))
+            if (m_DisplayedUnsubscribedViews.Contains(_newViewToAdd))
             {
-                m_DisplayedUnsubscribedViews.Remove(_newViewNameToAdd);
+                m_DisplayedUnsubscribedViews.Remove(_newViewToAdd);
                 // The subscribe button is enabled only with an owner, so m_SubscriptionOwner is set.
-                m_SubscriptionOwner.Subscribed.Add(_newViewNameToAdd);
+                m_SubscriptionOwner.Subscribed.Add(_newViewToAdd);
                 ResetAllowedUseOfAssignButtons();
                 return true;
             }
@@ -260,16 +260,16 @@ namespace VersionControlConfigAddin
                 removeViewFromTeamSubscriptionList(viewToUnsubscribe);
             }
         }
-        public bool removeViewFromTeamSubscriptionList(DbViewViewModel _viewNameToRemove)
+        public bool removeViewFromTeamSubscriptionList(DbViewViewModel _viewToRemove)
         {
-            if (m_SubscriptionOwner.Subscribed.Contains(_viewNameToRemove))
+            if (m_SubscriptionOwner.Subscribed.Contains(_viewToRemove))
             {
-                m_SubscriptionOwner.Subscribed.Remove(_viewNameToRemove);
+                m_SubscriptionOwner.Subscribed.Remove(_viewToRemove);
                 //if it is in our global all views list
                 // and not in the currently displayed available list
-                if (m_AllViewsMatchingCurrentFilter.Contains(_viewNameToRemove) && !m_DisplayedUnsubscribedViews.Contains(_viewNameToRemove))
+                if (m_AllViewsMatchingCurrentFilter.Contains(_viewToRemove) && !m_DisplayedUnsubscribedViews.Contains(_viewToRemove))
                 {
-                    m_DisplayedUnsubscribedViews.Add(_viewNameToRemove);
+                    m_DisplayedUnsubscribedViews.Add(_viewToRemove);
                 }
                 ResetAllowedUseOfAssignButtons();
                 return true;

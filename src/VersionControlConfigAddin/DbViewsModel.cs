@@ -100,14 +100,14 @@ namespace VersionControlConfigAddin
                string allString = "all";
                Array allDbTypes = Enum.GetValues(typeof(Aveva.Core.Database.DbType));
                allDbTypeSubsetNames.Add(allString);
-               foreach (Aveva.Core.Database.DbType dbTypeString in allDbTypes)
+               foreach (Aveva.Core.Database.DbType dbType in allDbTypes)
                {
-                   if (dbTypeString != default(Aveva.Core.Database.DbType) &&
-                       (int)dbTypeString != -1)
+                   if (dbType != default(Aveva.Core.Database.DbType) &&
+                       (int)dbType != -1)
                    {
-                       if (!allDbTypeSubsetNames.Contains(dbTypeString.ToString()))
+                       if (!allDbTypeSubsetNames.Contains(dbType.ToString()))
                        {
-                           allDbTypeSubsetNames.Add(dbTypeString.ToString());
+                           allDbTypeSubsetNames.Add(dbType.ToString());
                        }
                    }
                }

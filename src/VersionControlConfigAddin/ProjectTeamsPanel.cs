@@ -113,8 +113,8 @@ namespace VersionControlConfigAddin
     {
       if (m_ControlLocked) return;
 
-      ListBox stcAsSender = (ListBox)sender;
-      ProjectTeamViewModel selectedTeamVM = stcAsSender.SelectedItem as ProjectTeamViewModel;
+      ListBox listBoxAsSender = (ListBox)sender;
+      ProjectTeamViewModel selectedTeamVM = listBoxAsSender.SelectedItem as ProjectTeamViewModel;
       this.UpdateSelectedTeam(selectedTeamVM);
     }
 
@@ -164,17 +164,17 @@ namespace VersionControlConfigAddin
             }
             else
             {
-               var subID = from d in alphaOrderedUnfilteredTeamArray where d.MatchFilter(filtertextapplied) select d;
-               filteredTeams = subID.ToList();
+               var matchingTeams = from d in alphaOrderedUnfilteredTeamArray where d.MatchFilter(filtertextapplied) select d;
+               filteredTeams = matchingTeams.ToList();
             }
 
             // BeginUpdate keeps the list box from redrawing for each Add during the refill.
             ProjectTeamsListBox.BeginUpdate();
             m_listTeamNames.Clear();
 
-            foreach (ProjectTeamViewModel prl in filteredTeams)
+            foreach (ProjectTeamViewModel filteredTeam in filteredTeams)
             {
-              m_listTeamNames.Add(prl);
+              m_listTeamNames.Add(filteredTeam);
             }
             ProjectTeamsListBox.EndUpdate();
 

@@ -138,18 +138,16 @@ namespace VersionControlConfigAddin
                     {
                         m_AllViewsMatchingCurrentFilter = result;
                         m_DisplayedUnsubscribedViews.Clear();
-                        DbViewViewModel dbViewViewModel;
                         // filter by selected filter and project subscription
                         if (m_SubscriptionOwner != null)
                         {
                             foreach (DbViewViewModel item in result)
                             {
-                                dbViewViewModel = item;
                                 // Contains uses DbViewViewModel.Equals, which compares REF, so a
                                 // separate instance with the same REF counts as subscribed.
-                                if (!m_SubscriptionOwner.Subscribed.Contains(dbViewViewModel))
+                                if (!m_SubscriptionOwner.Subscribed.Contains(item))
                                 {
-                                    m_DisplayedUnsubscribedViews.Add(dbViewViewModel);
+                                    m_DisplayedUnsubscribedViews.Add(item);
                                 }
                             }
                         }
@@ -158,8 +156,7 @@ namespace VersionControlConfigAddin
                             // filter by selected filter and with no project subscription
                             foreach (DbViewViewModel item in result)
                             {
-                                dbViewViewModel = item;
-                                m_DisplayedUnsubscribedViews.Add(dbViewViewModel);
+                                m_DisplayedUnsubscribedViews.Add(item);
                             }
                         }
                     }

@@ -283,8 +283,7 @@ namespace VersionControlConfigAddin
             {
                 for (int i = 0; i < Count; ++i)
                 {
-                    T element = (T)(object)Items[i];
-                    if (object.Equals(propertyInfo.GetValue(element, null), key))
+                    if (object.Equals(propertyInfo.GetValue(Items[i], null), key))
                     {
                         return i;
                     }

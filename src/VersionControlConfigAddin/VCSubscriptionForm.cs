@@ -66,9 +66,7 @@ namespace VersionControlConfigAddin
 
             // Subscribes to a shared ProjectTeamsViewModel instance, so the form's title and
             // buttons follow that model's uncommitted state.
-            ProjectTeamsViewModel.UnCommittedChangeHandler committedChangesHandler = this.UIUpdateForCommittedChanges;
-
-            ProjectTeamsViewModel.GetInstance.UnCommittedChangeEvent += committedChangesHandler;
+            ProjectTeamsViewModel.GetInstance.UnCommittedChangeEvent += this.UIUpdateForCommittedChanges;
         }
 
         /// <summary>
@@ -158,8 +156,7 @@ namespace VersionControlConfigAddin
 
             // Keeps the subscription panel in step with the team picked in the team list or by the
             // filter.
-            ProjectTeamsPanel.UpdateOnTeamChangeHandler subscriptionViewUpdateHandler = assignViewSubscriptionPanel.UpdateSubscriptionList;
-            projectTeamsPanel.SelectedTeamChanged += subscriptionViewUpdateHandler;
+            projectTeamsPanel.SelectedTeamChanged += assignViewSubscriptionPanel.UpdateSubscriptionList;
 
             FormViewContainer.Controls.Add(projectTeamsPanel);
             ViewSubscriptionsContainer.Controls.Add(assignViewSubscriptionPanel);
